@@ -255,3 +255,71 @@ public class SpinTests : PlayTest
 		Assert.Equal(shown, Text(text));
 	}
 }
+
+public class HelpAndBonusTests : PlayTest
+{
+	[Fact]
+	public void HelpOpensTurnsPagesBothWaysAndBlocksSpins()
+	{
+		Player.Start();
+		Do("HelpButton", "SpinButton");
+		Assert.True(Shown("HelpPanel"));
+		Assert.Equal("100", Text("CreditsText"));
+		var pages = new[] { "RightButton", "RightButton", "RightButton", "LeftButton" }.Select(button =>
+		{
+			Do(button);
+			return GameObject.Find("HelpPanel").GetComponent<tk2dSpriteAnimator>().Clip;
+		});
+		Assert.Equal(new[] { "Info2", "Info3", "Info1", "Info3" }, pages);
+		Do("CloseHelpButton", "SpinButton");
+		Assert.False(Shown("HelpPanel"));
+		Assert.Equal("99", Text("CreditsText"));
+	}
+
+	/// <summary>
+	/// Strips are given column by column, a column's icons split by spaces.
+	/// </summary>
+	private static void SpinToBonus(string strips)
+	{
+		Player.Strips = strips.Split(',').Select(strip => strip.Split(' ').Select(int.Parse).ToArray()).ToArray();
+		Player.Start();
+		Do("SpinButton", "wait 2.5");
+	}
+
+	[Theory]
+	[InlineData("12,1,2,3,4", 1)]
+	[InlineData("12,12 1 1,2,3,4", 2)]
+	[InlineData("12,12,2,3,4", 3)]
+	public void BonusIconsOpenTheBonusRound(string strips, int chances)
+	{
+		SpinToBonus(strips);
+		Assert.Equal("Win_12", GameObject.Find("Symbol1").GetComponent<tk2dSpriteAnimator>().Clip);
+		Do("wait 2.5");
+		Assert.Equal("Bonus", Engine.Scene);
+		Assert.Equal(chances, BonusManager.Instance.NumChances);
+	}
+
+	[Fact]
+	public void BonusRoundGivesDifferentPrizesThenReturnsToGame()
+	{
+		SpinToBonus("12,12,2,3,4");
+		Do("wait 2.5", "Bonus1", "wait 2.5", "Bonus2", "wait 2.5", "Bonus3");
+		var prizes = Enumerable.Range(1, 3).Select(tile => GameObject.Find("Bonus" + tile).GetComponent<tk2dSpriteAnimator>().Clip).ToList();
+		Do("wait 2.5");
+
+		Assert.Equal(3, prizes.Distinct().Count());
+		var amounts = prizes.Select(prize => int.Parse(prize.Substring(6))).Select(n => n <= 3 ? (free: 5 * n, multiplier: 0) : (free: 0, multiplier: n - 2)).ToList();
+		Assert.Equal("Game", Engine.Scene);
+		Assert.Equal(amounts.Sum(a => a.free).ToString(), Text("FreeGamesText"));
+		Assert.Equal((1 + amounts.Sum(a => a.multiplier)).ToString(), Text("MultipliedText"));
+	}
+
+	[Fact]
+	public void TileIsTakenOnce()
+	{
+		SpinToBonus("12,12,2,3,4");
+		Do("wait 2.5", "Bonus1", "Bonus1", "wait 2.5", "Bonus1", "wait 2.5");
+		Assert.Equal("Bonus", Engine.Scene);
+		Assert.Equal(2, BonusManager.Instance.NumChances);
+	}
+}

@@ -12,6 +12,7 @@ public class Bonus : MonoBehaviour {
 
 		if (IsClicked)
 			return;
+		IsClicked = true;
 
 		SoundManager.PlaySFX(SoundManager.Load("click"));
 
