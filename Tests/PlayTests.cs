@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -73,6 +74,7 @@ public class StartTests : PlayTest
 		Assert.Equal(new[] { "100", "1", "1", "1", "0", "1" },
 			new[] { "CreditsText", "BetPerLineText", "TotalBetText", "LinesText", "FreeGamesText", "MultipliedText" }.Select(Text));
 		Assert.Contains("[ads] started", output);
+		Assert.Contains("[ads] banner at the bottom", output);
 		Assert.False(Shown("ExtraCreditsPanel"));
 	}
 
@@ -321,5 +323,67 @@ public class HelpAndBonusTests : PlayTest
 		Do("wait 2.5", "Bonus1", "Bonus1", "wait 2.5", "Bonus1", "wait 2.5");
 		Assert.Equal("Bonus", Engine.Scene);
 		Assert.Equal(2, BonusManager.Instance.NumChances);
+	}
+}
+
+public class AdsTests : PlayTest
+{
+	[Fact]
+	public void DailyCreditsComeADayAfterTheLastStart()
+	{
+		PlayerPrefs.SetString("LastPlayed", DateTime.UtcNow.AddDays(-2).ToString("yyyy-MM-dd"));
+		Player.Start();
+		Assert.Equal("200", Text("CreditsText"));
+		Assert.True(Shown("ExtraCreditsPanel"));
+
+		Player.Start();
+		Assert.Equal("200", Text("CreditsText"));
+		Assert.False(Shown("ExtraCreditsPanel"));
+	}
+
+	[Fact]
+	public void RewardedVideoGivesHundredEachTimeItIsWatched()
+	{
+		Player.Start();
+		var output = Output(() => Do("ExtraCreditsButton", "ExtraCreditsCloseButton", "ExtraCreditsButton"));
+		Assert.Equal(2, Regex.Matches(output, @"\[ads\] rewarded video").Count);
+		Assert.Equal("300", Text("CreditsText"));
+		Assert.True(Shown("ExtraCreditsPanel"));
+	}
+
+	[Fact]
+	public void EveryFifthSpinShowsAVideoAndTheCountIsSaved()
+	{
+		Reels(1, 2, 3, 4, 5);
+		var output = Output(() =>
+		{
+			Player.Start();
+			Do("SpinButton", "wait 2.5", "SpinButton", "wait 2.5", "SpinButton", "wait 2.5");
+			Player.Start();
+			for (var spin = 4; spin <= 10; spin++)
+			{
+				Do("SpinButton", "wait 2.5");
+			}
+		});
+		Assert.Equal(2, Regex.Matches(output, @"\[ads\] video").Count);
+		Assert.DoesNotContain("interstitial", output);
+		Assert.Equal("90", Text("CreditsText"));
+	}
+
+	[Fact]
+	public void DebugStartShowsTheMediationTestSuiteBeforeGame()
+	{
+		Player.IsDebug = true;
+		var output = Output(Player.Start);
+		Assert.InRange(output.IndexOf("[ads] mediation test suite"), 0, output.IndexOf("[ads] banner"));
+	}
+
+	[Fact]
+	public void BackKeyIsHandedToTheAds()
+	{
+		Player.Start();
+		var output = Output(() => Do("back", "BetOneButton"));
+		Assert.Contains("[ads] back key", output);
+		Assert.Equal("2", Text("BetPerLineText"));
 	}
 }

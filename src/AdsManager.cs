@@ -29,6 +29,22 @@ public static class AdsManager {
 		};
 
 		HZIncentivizedAd.SetDisplayListener(rewardedListener);
+
+		// A video that hides, or fails to show, hands on to the video callbacks, which fetch the next.
+		HZVideoAd.AdDisplayListener videoListener = (adState, adTag) => {
+			if (adState.Equals("hide"))
+			{
+				if (VideoAdComplete != null)
+					VideoAdComplete ();
+			}
+			if (adState.Equals("failed"))
+			{
+				if (VideoAdError != null)
+					VideoAdError ();
+			}
+		};
+
+		HZVideoAd.SetDisplayListener(videoListener);
 	}
 
 	public static void Debug () {
@@ -73,7 +89,9 @@ public static class AdsManager {
 	}
 
 	public static void ShowBanner () {
-
+		HZBannerShowOptions showOptions = new HZBannerShowOptions();
+		showOptions.Position = HZBannerShowOptions.POSITION_BOTTOM;
+		HZBannerAd.ShowWithOptions(showOptions);
 	}
 
 	public static void RefreshBanner () {
