@@ -180,9 +180,12 @@ public class SpinTests : PlayTest
 	{
 		PlayerPrefs.SetInt("Multiplied", 3);
 		PlayerPrefs.SetInt("LinesActive", 1);
+		SpinWith(1, 1, 2, 3, 4);
+		Do("wait 2.5");
+		Assert.Equal("3", Text("MultipliedText")); // a two-match paying 0 leaves it
 		SpinWith(11, 11, 11, 1, 2);
 		Do("wait 12");
-		Assert.Equal((98 + 150 * 3 + 150).ToString(), Text("CreditsText"));
+		Assert.Equal((96 + 150 * 3 + 150).ToString(), Text("CreditsText"));
 		Assert.Equal("1", Text("MultipliedText"));
 	}
 
@@ -296,6 +299,8 @@ public class HelpAndBonusTests : PlayTest
 	{
 		SpinToBonus(strips);
 		Assert.Equal("Win_12", GameObject.Find("Symbol1").GetComponent<tk2dSpriteAnimator>().Clip);
+		Do("SpinButton");
+		Assert.Equal("99", Text("CreditsText"));
 		Do("wait 2.5");
 		Assert.Equal("Bonus", Engine.Scene);
 		Assert.Equal(chances, BonusManager.Instance.NumChances);

@@ -459,7 +459,6 @@ public class GameManager : MonoBehaviour
 
 	private IEnumerator NoWinCoroutine()
 	{
-		CanSpin = true;
 		// The bonus round also triggers when no line wins.
 		var bonus = Reel.BonusSymbols();
 		if (bonus.Count >= 3)
@@ -476,6 +475,7 @@ public class GameManager : MonoBehaviour
 		}
         else
         {
+            CanSpin = true;
             CheckIfCreditsEqualsNull();
             if (AutoSpinButton.IsOn)
             {
@@ -527,8 +527,7 @@ public class GameManager : MonoBehaviour
 			iTween.ValueTo(gameObject, iTween.Hash("from", Credits, "to", Credits + WinCredits, "time", 2, "onupdate", "OnUpdateCreditsText"));
 			yield return new WaitForSeconds(3f);
 		}
-		// Spinning re-enables only after the payout animation ends.
-		CanSpin = true;
+		// Spinning re-enables only after the payout animation ends, and not before the bonus round.
 		var bonus = Reel.BonusSymbols();
 		if (bonus.Count >= 3)
 		{
@@ -543,6 +542,7 @@ public class GameManager : MonoBehaviour
 		}
 		else
 		{
+			CanSpin = true;
 			CheckIfCreditsEqualsNull();
 			if (AutoSpinButton.IsOn)
 			{
@@ -617,9 +617,9 @@ public class GameManager : MonoBehaviour
 		var index = winLine[0].IconType;
 		var table = WinTable[index];
 		var win = table[winLine.Count] * BetPerLine * Multiplied;
-		// The multiplier resets after the first win it applies to, so later lines in the same spin
-		// pay at x1.
-		if (Multiplied > 1)
+		// The multiplier resets after the first paying win it applies to, so later lines in the same
+		// spin pay at x1.
+		if (Multiplied > 1 && win > 0)
 		{
 			Multiplied = 1;
 		}

@@ -51,6 +51,7 @@ public class LinesNumber : MonoBehaviour
     public void Inactive()
     {
         IsActive = false;
+        StopAllCoroutines();
         _lineAnimator.gameObject.SetActive(false);
 		_numberAnimator.Play(string.Format("Inactive_{0}", Line));
 	}

@@ -158,6 +158,11 @@ namespace UnityEngine
 		{
 			Engine.StartCoroutine(this, routine);
 		}
+
+		public void StopAllCoroutines()
+		{
+			Engine.StopCoroutines(this);
+		}
 	}
 
 	public class AudioClip : Object
@@ -399,6 +404,11 @@ namespace UnityEngine
 		internal static void StartCoroutine(MonoBehaviour owner, IEnumerator body)
 		{
 			Step(new Routine { Owner = owner, Body = body });
+		}
+
+		internal static void StopCoroutines(MonoBehaviour owner)
+		{
+			Routines.RemoveAll(routine => routine.Owner == owner);
 		}
 
 		private static void Step(Routine routine)
