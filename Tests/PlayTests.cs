@@ -349,11 +349,14 @@ public class AdsTests : PlayTest
 	[Fact]
 	public void RewardedVideoGivesHundredEachTimeItIsWatched()
 	{
+		Reels(11, 11, 11, 1, 2);
 		Player.Start();
 		var output = Output(() => Do("ExtraCreditsButton", "ExtraCreditsCloseButton", "ExtraCreditsButton"));
 		Assert.Equal(2, Regex.Matches(output, @"\[ads\] rewarded video").Count);
 		Assert.Equal("300", Text("CreditsText"));
 		Assert.True(Shown("ExtraCreditsPanel"));
+		Do("ExtraCreditsCloseButton", "SpinButton", "wait 6", "ExtraCreditsButton", "wait 3");
+		Assert.Equal(PlayerPrefs.GetInt("Credits").ToString(), Text("CreditsText")); // none lost to a win's count-up
 	}
 
 	[Fact]

@@ -384,7 +384,7 @@ public class GameManager : MonoBehaviour
 
     public void OnExtraCreditsButtonClick()
     {
-		if (!AdsManager.IsRewardedAdAvailable)
+		if (!CanSpin || !AdsManager.IsRewardedAdAvailable)
 		{
 			return;
 		}
