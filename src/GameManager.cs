@@ -152,7 +152,7 @@ public class GameManager : MonoBehaviour
 		}
 	    if (ExtraCreditsCloseButton != null)
 	    {
-	        ExtraCreditsCloseButton.OnClick += ExtraCreditsButtonOnOnClick;
+	        ExtraCreditsCloseButton.OnClick += OnExtraCreditsCloseButtonClick;
 	    }
 	    if (HelpButton != null)
 	    {
@@ -325,7 +325,7 @@ public class GameManager : MonoBehaviour
 		UpdateTotalBet();
 	}
 
-    private void ExtraCreditsButtonOnOnClick()
+    private void OnExtraCreditsCloseButtonClick()
     {
         ExtraCreditsPanel.gameObject.SetActive(false);
     }

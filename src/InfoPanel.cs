@@ -15,7 +15,7 @@ public class InfoPanel : MonoBehaviour
     private void Start ()
 	{
 	    InfoAnimator = GetComponent<tk2dSpriteAnimator>();
-	    LeftButton.OnClick += LeftButtonOnOnClick;
+	    LeftButton.OnClick += LeftButtonOnClick;
         RightButton.OnClick += RightButtonOnClick;
         // Pages are numbered 1..3 to match the clip names.
         CurrentInfoPanel = 1;
@@ -31,7 +31,7 @@ public class InfoPanel : MonoBehaviour
         ShowInfoPanel();
     }
 
-    private void LeftButtonOnOnClick()
+    private void LeftButtonOnClick()
     {
         CurrentInfoPanel--;
         // Going back from page 1 wraps to page 3.
