@@ -476,7 +476,7 @@ public class GameManager : MonoBehaviour
         else
         {
             CanSpin = true;
-            CheckIfCreditsEqualsNull();
+            CheckIfOutOfCredits();
             if (AutoSpinButton.IsOn)
             {
                 OnSpinButtonClick();
@@ -543,7 +543,7 @@ public class GameManager : MonoBehaviour
 		else
 		{
 			CanSpin = true;
-			CheckIfCreditsEqualsNull();
+			CheckIfOutOfCredits();
 			if (AutoSpinButton.IsOn)
 			{
 				OnSpinButtonClick();
@@ -568,9 +568,9 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Despite its name, this tops up 100 credits when credits reach zero or below.
+	/// Tops up 100 credits when credits reach zero or below.
 	/// </summary>
-	private void CheckIfCreditsEqualsNull()
+	private void CheckIfOutOfCredits()
 	{
 		if (Credits > 0)
 		{
