@@ -7,7 +7,7 @@ public class BonusManager : MonoBehaviour {
 
 	public tk2dTextMesh MultipliedText;
 	public tk2dTextMesh FreeGamesText;
-	private int _freeGames,_multipled;
+	private int _freeGames,_multiplied;
 
 	void Awake () {
 		// The first instance stays the singleton, and later instances never replace it.
@@ -33,8 +33,8 @@ public class BonusManager : MonoBehaviour {
 	public BonusItem GetBonusItem() {
 		// Integer Range excludes the max, so the index is always valid. Removing the item means
 		// each prize is drawn at most once per scene load.
-		var random = UnityEngine.Random.Range (0, BonusItems.Count);
-		var item = BonusItems [random];
+		var index = UnityEngine.Random.Range (0, BonusItems.Count);
+		var item = BonusItems [index];
 		BonusItems.Remove (item);
 		return item;
 	}
@@ -119,9 +119,9 @@ public class BonusManager : MonoBehaviour {
 		}
 	}
 	public int Multiplied {
-		get { return _multipled; }
+		get { return _multiplied; }
 		private set {
-			_multipled = value;
+			_multiplied = value;
 			MultipliedText.text = value.ToString ();
 		}
 	}
