@@ -410,13 +410,13 @@ public class GameManager : MonoBehaviour
 		{
 			return;
 		}
-		var line = BetPerLine;
-		line++;
-		if (line > 10)
+		var bet = BetPerLine;
+		bet++;
+		if (bet > 10)
 		{
-			line = 1;
+			bet = 1;
 		}
-		BetPerLine = line;
+		BetPerLine = bet;
 	}
 
 	private void UpdateTotalBet()
@@ -614,9 +614,7 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	private int GetWinCredits(List<Symbol> winLine)
 	{
-		var index = winLine[0].IconType;
-		var table = WinTable[index];
-		var win = table[winLine.Count] * BetPerLine * Multiplied;
+		var win = WinTable[winLine[0].IconType][winLine.Count] * BetPerLine * Multiplied;
 		// The multiplier resets after the first paying win it applies to, so later lines in the same
 		// spin pay at x1.
 		if (Multiplied > 1 && win > 0)
