@@ -702,8 +702,7 @@ public class GameManager : MonoBehaviour
 	public void OnSpinButtonClick()
 	{
 		if (HelpPanel.activeInHierarchy
-			|| ExtraCreditsPanel.gameObject.activeInHierarchy
-			|| HelpPanel.gameObject.activeInHierarchy)
+			|| ExtraCreditsPanel.gameObject.activeInHierarchy)
 		{
 			return;
 		}
